@@ -18,4 +18,8 @@ namespace System.Reactive
 	    void OnCompleted(); 
 		void OnError(Exception e);
 	}
+
+	public interface ISubject<T> : IObserver<T>, IObservable<T>
+	{
+	}
 }
