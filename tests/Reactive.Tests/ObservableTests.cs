@@ -86,6 +86,7 @@ namespace Reactive.Tests
 		}
 
 		[Theory]
+		[InlineData (true)]
 		[InlineData (false)]
 		public void MergeOfSequencesCompletesOnceOuterAndInnerHaveCompleted (bool outerLast) {
 			var outer = new Subject<System.Reactive.IObservable<int>> ();

@@ -56,7 +56,7 @@ namespace System.Reactive.Linq
                             disposables.Add(d);
                         },
                         e => { observer.OnError(e); foreach (var d in disposables) d.Dispose(); },
-                        () => { done = true; });
+                        () => { done = true; if (!disposables.Any()) observer.OnCompleted(); });
 
                     return source.Subscribe(obs);
                 });
