@@ -38,7 +38,7 @@ namespace Reactive.Tests
 			Record (Observable.Return (2));
 			Record (Observable.Never<int> ());
 			Assert.True (disposed);
-			Assert.Equal (new [] { "1", "done", "2" }, got);
+			Assert.Equal (new [] { "1", "done", "2", "done" }, got);
 		}
 
 		[Fact]
@@ -105,12 +105,24 @@ namespace Reactive.Tests
 		}
 
 		[Fact]
+		public void DisposingMergeOfSequencesDetachesTheInnerOnes () {
+			var outer = new Subject<System.Reactive.IObservable<int>> ();
+			var inner = new Subject<int> ();
+			var d = outer.Merge ().Subscribe (x => got.Add (x.ToString ()));
+			outer.OnNext (inner);
+			d.Dispose ();
+			inner.OnNext (1);
+			Assert.Empty (got);
+		}
+
+		[Fact]
 		public void SelectManyMergesTheSequenceOfEachValue () {
 			var s = new Subject<int> ();
 			Record (Observable.SelectMany (s, x => Observable.Return (x * 2)));
 			s.OnNext (1);
 			s.OnNext (2);
-			Assert.Equal (new [] { "2", "4" }, got);
+			s.OnCompleted ();
+			Assert.Equal (new [] { "2", "4", "done" }, got);
 		}
 
 		[Fact]
@@ -145,17 +157,20 @@ namespace Reactive.Tests
 			s.OnNext (1);
 			s.OnNext (3);
 			s.OnNext (2);
-			Assert.Equal (new [] { "1", "done" }, got);
+			Record (Observable.Create<int> (o => { o.OnNext (5); o.OnCompleted (); return Disposable.Create (() => got.Add ("disposed")); }).TakeWhile (x => x < 3));
+			Assert.Equal (new [] { "1", "done", "done", "disposed" }, got);
 		}
 
 		[Fact]
 		public void TakePassesTheFirstValuesThenCompletes () {
 			var s = new Subject<int> ();
-			Record (s.Take (2));
+			var take = s.Take (2);
+			Record (take);
+			Record (take);
 			s.OnNext (1);
 			s.OnNext (2);
 			s.OnNext (3);
-			Assert.Equal (new [] { "1", "2", "done" }, got);
+			Assert.Equal (new [] { "1", "1", "2", "2", "done", "done" }, got);
 		}
 
 		[Fact]

@@ -49,16 +49,17 @@ namespace System.Reactive.Linq
                         x =>
                         {
                             IDisposable d = null;
+                            bool finished = false;
                             var o = Observer.Create<T>(y => observer.OnNext(y),
                                                        e => { observer.OnError(e); foreach (var disp in disposables) disp.Dispose(); },
-                                                       () => { disposables.Remove(d); d.Dispose(); if (done && !disposables.Any()) observer.OnCompleted(); });
+                                                       () => { finished = true; disposables.Remove(d); if (d != null) d.Dispose(); if (done && !disposables.Any()) observer.OnCompleted(); });
                             d = x.Subscribe(o);
-                            disposables.Add(d);
+                            if (finished) d.Dispose(); else disposables.Add(d);
                         },
                         e => { observer.OnError(e); foreach (var d in disposables) d.Dispose(); },
                         () => { done = true; if (!disposables.Any()) observer.OnCompleted(); });
 
-                    return source.Subscribe(obs);
+                    return new CompositeDisposable(source.Subscribe(obs), Disposable.Create(() => { foreach (var d in disposables) d.Dispose(); }));
                 });
 		}
 
@@ -85,6 +86,7 @@ namespace System.Reactive.Linq
 			return new Observable<T> (
 				observer => {
 					observer.OnNext (value);	
+					observer.OnCompleted ();
 					return Disposable.Create (() => {});
 				});    
 		}
@@ -150,14 +152,15 @@ namespace System.Reactive.Linq
 
                         if (done && d != null)
                             d.Dispose();
-                    }, e => observer.OnError(e), () => observer.OnCompleted());
+                    }, e => observer.OnError(e), () => { if (!done) observer.OnCompleted(); });
+                    if (done) d.Dispose();
 
 					return d;
 				});
 		}
 
 		public static IObservable<T> Take <T> (this IObservable<T> source, int n) {
-			return source.TakeWhile (x => n-- > 0);
+			return new Observable<T> (observer => { int left = n; return source.TakeWhile (x => left-- > 0).Subscribe (observer); });
 		}
 
 		public static IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe) {
