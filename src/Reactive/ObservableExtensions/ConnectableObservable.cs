@@ -6,7 +6,7 @@ namespace System.Reactive
     internal class ConnectableObservable<T> : IConnectableObservable<T>
 	{
 		IObservable<T> observable;
-		Subjects.Subject<T> subject = new System.Reactive.Subjects.Subject<T> ();
+		Subject<T> subject = new Subject<T> ();
 
 		public ConnectableObservable (IObservable<T> obs) {
 			observable = obs;
