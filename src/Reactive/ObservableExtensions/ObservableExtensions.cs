@@ -24,17 +24,17 @@ namespace System.Reactive.Linq
 
 					bool done = false;
 					bool error = false;
-					IDisposable d2 = null;   
-                    var o = Observer.Create<T>(x => { if (error) { if (d2 != null) d2.Dispose(); } else observer.OnNext(x); },
+					IDisposable ds = null;   
+                    var o = Observer.Create<T>(x => { if (error) { if (ds != null) ds.Dispose(); } else observer.OnNext(x); },
                                                e => { error = true; observer.OnError(e); },
                                                () => { if (done) observer.OnCompleted(); done = true; });
 
 					var d1 = source.Subscribe(o);
-					var d2t = other.Subscribe(o);
+					var d2 = other.Subscribe(o);
 
-					d2 = new CompositeDisposable(d1, d2t);
+					ds = new CompositeDisposable(d1, d2);
 
-					return d2;
+					return ds;
 				}
 			);
 		}
